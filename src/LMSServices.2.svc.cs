@@ -4,14 +4,8 @@ using System.Web;
 using System.Web.Configuration;
 using System.IO;
 using LMSWCFData.DataRespository;
-using LMSWCFData.ClientContext;
-using LMSWCFData.DataModel;
-using LMSWCFData.Sestem;
-using LMSWCFData.Data;
-using LMSWCFData.UserInformation;
 using System.Security.Principal;
 using System.Runtime.CompilerServices;
-using LMSWCFData.Utility;
 using LMSWcfServices.Redis;
 using LMSWcfServices.Util;
 

@@ -6,15 +6,9 @@ using System.ServiceModel;
 using System.Web;
 using System.Web.Configuration;
 using LMSWCFData.DataRespository;
-using LMSWCFData.ClientContext;
-using LMSWCFData.DataModel;
 using System.Data;
-using LMSWCFData.Sestem;
-using LMSWCFData.Data;
-using LMSWCFData.UserInformation;
 using System.Security.Principal;
 using System.Runtime.CompilerServices;
-using LMSWCFData.Utility;
 using LMSWcfServices.Redis;
 using LMSWcfServices.Util;
 using System.Web.Script.Serialization;
@@ -142,14 +136,13 @@ namespace LMSWcfServices
 
                     string redisKey = "";
                     DateTime dob = DateTime.Now;
-                    if (keyList.Count == 1)
-                        redisKey = data.Rows[0][keyList[0]].ToString();
+                    redisKey = data.Rows[0][keyList[0]].ToString();
                     if (keyList.Count == 2)
                         dob = DateTime.Parse(data.Rows[0][keyList[1]].ToString()).Date;
 
                     if (type.ToLower() == "Result".ToLower())
                     {
-                        _syncData._dr.GetResult_Single(redisKey, dob);
+                        _syncData.Result_Sync_Single(redisKey, dob, type, keyVal);
                     }
                 }
                 catch (Exception ex) { return ex.Message.ToString(); }
