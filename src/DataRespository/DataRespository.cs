@@ -189,6 +189,10 @@ namespace LMSWcfServices.DataRespository
             }
         }
 
+        /// <summary>
+        /// Null where a roll number has no rows, so that the database fallback answers "No Data"
+        /// and caches nothing.
+        /// </summary>
         private static DataTable RowsOrNull(DataTable table)
         {
             return table.Rows.Count > 0 ? table : null;

@@ -23,8 +23,9 @@ namespace ServiceStack.Redis
         /// <param name="host">"host:port" of the Redis server.</param>
         public RedisClient(string host)
         {
+            // abortConnect=false: a connection made while Redis is down reconnects once it is up.
             connection = connections.GetOrAdd(host,
-                h => new Lazy<ConnectionMultiplexer>(() => ConnectionMultiplexer.Connect(h))).Value;
+                h => new Lazy<ConnectionMultiplexer>(() => ConnectionMultiplexer.Connect(h + ",abortConnect=false"))).Value;
             database = connection.GetDatabase();
             Lists = new RedisLists<string>(database);
         }
