@@ -13,6 +13,7 @@ using LMSWcfServices.Redis;
 using LMSWcfServices.Util;
 using System.Web.Script.Serialization;
 using System.Data.SqlClient;
+using MySqlConnector;
 
 namespace LMSWcfServices
 {
@@ -62,6 +63,10 @@ namespace LMSWcfServices
         public bool ExecuteUpdateOnManage(string accessToken, string entityName, string query, string condition, string queryType = "")
         {
             bool IsUpdated = false;
+            if (accessToken != WebConfigurationManager.AppSettings["AccessToken"].ToString())
+            {
+                return IsUpdated;//invalid accessToken
+            }
 
             string updateQuery = "Update " + entityName + " set " + query + "  where " + condition;
 
@@ -107,6 +112,10 @@ namespace LMSWcfServices
         public int GetETLCount(string accessToken, string entityName, string condition)
         {
             int etlCount = 0;
+            if (accessToken != WebConfigurationManager.AppSettings["AccessToken"].ToString())
+            {
+                return 401;//invalid accessToken
+            }
             string query = " Select count(*) as count from " + entityName + " where " + condition;
             DataTable result = _dr.ExecuteQuery(query);
             etlCount = Convert.ToInt32(result.Rows[0]["count"].ToString());
@@ -491,7 +500,7 @@ namespace LMSWcfServices
 
         public string GetPerformanceData(string Rollno, string TestRecordid)
         {
-            return GetDataFromRedis(AT, "Performance", Rollno);
+            return GetDataFromRedis(AT, "Performance", string.IsNullOrEmpty(TestRecordid) ? Rollno : Rollno + "," + TestRecordid);
         }
 
         public string GetDifficultyLevelAnalysis(string Rollno)
@@ -555,6 +564,10 @@ namespace LMSWcfServices
         public int GetETLTransferCount(string accessToken,string entityName, string condition)
         {
             int etlCount = 0;
+            if (accessToken != WebConfigurationManager.AppSettings["AccessToken"].ToString())
+            {
+                return 401;//invalid accessToken
+            }
             try
             {
                 string query = " SELECT COUNT(DISTINCT RollNo) AS COUNT FROM " + entityName + " WHERE " + condition;
@@ -563,6 +576,8 @@ namespace LMSWcfServices
             }
             catch(Exception ex)
             { 
+                ExLog.SaveExLog(className + "_GetETLTransferCount", ex);
+                return 404;
             }
             return etlCount;
         }
@@ -655,16 +670,16 @@ namespace LMSWcfServices
 
         public string GetPerformanceDataJson(string Rollno, string TestRecordid)
         {
-            var rSultData = GetDataFromRedis(AT, "Performance", Rollno); 
+            var rSultData = GetPerformanceData(Rollno, TestRecordid);
 
-            return Newtonsoft.Json.JsonConvert.SerializeObject(rSultData);
+            return rSultData;
         }
 
         public string GetScorDataJson(string Rollno)
         {
             var rSultData = GetDataFromRedis(AT, "Score", Rollno); 
 
-           return Newtonsoft.Json.JsonConvert.SerializeObject(rSultData);
+           return rSultData;
         }
 
         public string GetDifficultyLevelAnalysisJson(string Rollno)
@@ -752,8 +767,8 @@ namespace LMSWcfServices
             {
                 try
                 {
-                    string query = string.Format("EXEC Elvanex.GetTransferCount", testId, type);
-                    DataTable dt = _dr.ExecuteQuery(query);
+                    string query = "EXEC Elvanex.GetTransferCount @TestRecId, @Type";
+                    DataTable dt = _dr.ExecuteQuery(query, new MySqlParameter("@TestRecId", testId), new MySqlParameter("@Type", type ?? string.Empty));
                     statusOfResult = dt.Rows[0][0].ToString();
                 }
                 catch (Exception ex)

@@ -23,14 +23,14 @@ namespace LMSWcfServices
             LMSWCFData.LDMSData.ServiceUser user = _dr.GetServiceUserByUserName(userName.ToLower());
             if (user != null)
             {
-                if (!(user.Password.ToLower() == password.ToLower()))
+                if (!(user.Password == password))
                 {
-                    throw new FaultException("Incorrect Password");
+                    throw new FaultException("Incorrect Username or Password");
                 }
             }
             else
             {
-                throw new FaultException("Incorrect Username");
+                throw new FaultException("Incorrect Username or Password");
             }
         }
 

@@ -55,15 +55,15 @@ namespace LMSWcfServices.DataRespository
 
         /// <summary>
         /// The rows of a query, or null when it fails. A procedure called T-SQL style,
-        /// "EXEC name arg, ...", runs as "CALL name(arg, ...)".
+        /// "EXEC name arg, ...", runs as "CALL name(arg, ...)"; an argument may be a parameter.
         /// </summary>
-        public DataTable ExecuteQuery(string query)
+        public DataTable ExecuteQuery(string query, params MySqlParameter[] parameters)
         {
             try
             {
                 query = Regex.Replace(query, @"^\s*EXEC(UTE)?\s+([\w.]+)\s*(.*)$", "CALL $2($3)",
                     RegexOptions.IgnoreCase | RegexOptions.Singleline);
-                return Query(query);
+                return Query(query, parameters);
             }
             catch (Exception ex)
             {

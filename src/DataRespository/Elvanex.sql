@@ -120,10 +120,11 @@ BEGIN
     WHERE TestRecId = p_TestRecId AND (p_RollNo = '' OR RollNo = p_RollNo);
 END //
 
--- The number of cache keys recorded.
-CREATE OR REPLACE PROCEDURE GetTransferCount()
+-- The number of cache keys recorded for a test and prefix; an empty prefix matches all.
+CREATE OR REPLACE PROCEDURE GetTransferCount(p_TestRecId VARCHAR(50), p_Type VARCHAR(50))
 BEGIN
-    SELECT COUNT(*) AS TransferCount FROM tbl_ElvanexResultRedisKeys;
+    SELECT COUNT(*) AS TransferCount FROM tbl_ElvanexResultRedisKeys
+    WHERE TestRecId = p_TestRecId AND (p_Type = '' OR Prefix = p_Type);
 END //
 
 DELIMITER ;

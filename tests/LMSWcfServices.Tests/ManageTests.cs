@@ -17,6 +17,8 @@ namespace LMSWcfServices.Tests
             Sql("CREATE OR REPLACE PROCEDURE Elvanex.test_ManageStatus(p_Value VARCHAR(20)) SELECT IF(p_Value = 'ok', 'Success', 'Failed')");
             LMSServices service = Service(false);
 
+            Assert.False(service.ExecuteUpdateOnManage("wrong", Table, "ScoreString = 'Refused'", ofTest));
+            Assert.Equal(0, service.GetETLCount(AccessToken, Table, ofTest + " AND ScoreString = 'Refused'"));
             Assert.True(service.ExecuteUpdateOnManage(AccessToken, Table, "ScoreString = 'Updated'", ofTest));
             Assert.Equal(1, service.GetETLCount(AccessToken, Table, ofTest + " AND ScoreString = 'Updated'"));
             Assert.True(service.ExecuteUpdateOnManage(AccessToken, "", "UPDATE " + Table + " SET ScoreString = 'Full' WHERE " + ofTest, "", "FQ"));
@@ -38,20 +40,21 @@ namespace LMSWcfServices.Tests
 
             Assert.Equal(3, service.GetETLCount(AccessToken, Table, "TestRecId = '" + testRecId + "'"));
             Assert.Equal(2, service.GetETLTransferCount(AccessToken, Table, "TestRecId = '" + testRecId + "'"));
-            Assert.Equal(0, service.GetETLTransferCount(AccessToken, "NoSuchTable", "1 = 1"));
+            Assert.Equal(404, service.GetETLTransferCount(AccessToken, "NoSuchTable", "1 = 1"));
+            Assert.Equal(401, service.GetETLCount("wrong", Table, "TestRecId = '" + testRecId + "'"));
+            Assert.Equal(401, service.GetETLTransferCount("wrong", Table, "TestRecId = '" + testRecId + "'"));
         }
 
         [Fact]
-        public void GetTransferCount_IsTheNumberOfRecordedKeys()
+        public void GetTransferCount_IsTheNumberOfKeysRecordedForTheTestAndPrefix()
         {
             string testRecId = NewId("T");
             AddScoreCard(testRecId, NewId("R"), "A");
             LMSServices service = Service(false);
             service.SyncAll(AccessToken, "Score", "RollNo", "Elvanex.usp_GetScoreCard", testRecId, "P", "");
 
-            long recorded = Convert.ToInt64(Sql("SELECT COUNT(*) FROM Elvanex.tbl_ElvanexResultRedisKeys"));
-            Assert.True(recorded > 0);
-            Assert.Equal(recorded.ToString(), service.GetTransferCount(AccessToken, testRecId, "Score"));
+            Assert.Equal("1", service.GetTransferCount(AccessToken, testRecId, "Score"));
+            Assert.Equal("0", service.GetTransferCount(AccessToken, testRecId, "Result"));
         }
     }
 }

@@ -1,4 +1,4 @@
-using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using static LMSWcfServices.Tests.TestData;
 
@@ -19,8 +19,8 @@ namespace LMSWcfServices.Tests
             Assert.Contains("\"Name\":\"Meena\"", service.GetStudentResultJson(rollNo, dob));
             Assert.Contains("\"TemplateDataHtml\":\"-\"", service.GetStudentResult_WebJson(rollNo, dob));
             Assert.Contains("\"Status\":\"No Data\"", service.GetStudentResult_WebJson(NewId("R"), dob));
-            Assert.Contains("Physics 40/60", JsonConvert.DeserializeObject<string>(service.GetScorDataJson(rollNo)));
-            Assert.Contains("\"Subject\":\"Chemistry\"", JsonConvert.DeserializeObject<string>(service.GetPerformanceDataJson(rollNo, testRecId)));
+            Assert.Equal("Physics 40/60", (string)JArray.Parse(service.GetScorDataJson(rollNo))[0]["Roll No.(" + rollNo + ")"]);
+            Assert.Equal("Chemistry", (string)JArray.Parse(service.GetPerformanceDataJson(rollNo, testRecId))[0]["Subject"]);
             Assert.Contains("\"DifficultyLevel\":\"Tough\"", service.GetDifficultyLevelAnalysisJson(rollNo));
             Assert.Equal("1", service.GetKeyCount(AccessToken, "", testRecId, "Difficulty"));
         }

@@ -19,9 +19,11 @@ namespace LMSWcfServices.Tests
             var validator = new UserNamePassValidator();
             var dr = new DataRespository.DataRespository();
 
-            validator.Validate(userName.ToUpper(), "secret");
-            Assert.Throws<FaultException>(() => validator.Validate(userName, "wrong"));
-            Assert.Throws<FaultException>(() => validator.Validate(NewId("user"), "Secret"));
+            validator.Validate(userName.ToUpper(), "Secret");
+            Assert.Throws<FaultException>(() => validator.Validate(userName, "secret"));
+            // A wrong password and an unknown user are refused alike, so no user name is given away.
+            string wrongPassword = Assert.Throws<FaultException>(() => validator.Validate(userName, "wrong")).Message;
+            Assert.Equal(wrongPassword, Assert.Throws<FaultException>(() => validator.Validate(NewId("user"), "Secret")).Message);
             Assert.True(dr.CheckUserPermission(userId, "LMSServicesClient", "GetScorData"));
             Assert.False(dr.CheckUserPermission(userId, "LMSServicesClient", "FlushData"));
             Assert.False(dr.CheckUserPermission(userId, "OtherClient", "GetScorData"));

@@ -67,7 +67,7 @@ namespace LMSWcfServices.Tests
         {
             new[] { "Result", "RollNo, DOB", "Elvanex.tbl_ElvanexResult", "" },
             new[] { "Score", "RollNo", "Elvanex.usp_GetScoreCard", "P" },
-            new[] { "Performance", "RollNo", "Elvanex.usp_GetPerformanceData", "P" },
+            new[] { "Performance", "RollNo, TestRecId", "Elvanex.usp_GetPerformanceData", "P" },
             new[] { "Difficulty", "RollNo", "Elvanex.usp_GetDifficultyAnalysis", "P" }
         };
 
