@@ -38,6 +38,7 @@ namespace LMSWcfServices.Redis
                     string dob = "";
                     string rkey = "";
                     DataRow dr;
+                    keys.Clear();
                     foreach (var j in ob)
                     {
                         try
@@ -139,6 +140,7 @@ namespace LMSWcfServices.Redis
                     string dob = "";
                     string rkey = "";
                     DataRow dr;
+                    keys.Clear();
                     foreach (var j in ob)
                     {
                         try
@@ -366,14 +368,15 @@ namespace LMSWcfServices.Redis
                 using (var client = new RedisClient(host))
                 {
                     client.RemoveAll(keys);
+                    result = keys.Count;
                 }
                 return result;
             }
             catch (Exception ex)
             {
                 ExLog.SaveExLog(className + "_DeleteRedisKeys",ex,"");
+                throw;
             }
-            return result;
         }
     }
 }

@@ -26,9 +26,8 @@ namespace LMSWcfServices.Util
         public bool IsDBActive = Convert.ToBoolean(WebConfigurationManager.AppSettings["IsResultFromDB"].ToString());
         public RedisClassService _redisService;
         /// <summary>
-        /// Rows are only ever added, never cleared, so every AddRedisKeys call receives all keys
-        /// this instance has recorded so far, including those from earlier sync calls on the same
-        /// instance.
+        /// Cleared at the start of each sync, so every AddRedisKeys call receives the keys of that
+        /// sync alone.
         /// </summary>
         private DataTable keys;
         private static string className = "SynDataToRedis.cs";
@@ -160,8 +159,7 @@ namespace LMSWcfServices.Util
         }
 
         /// <summary>
-        /// Database-only lookup with no cache write. Any exception is swallowed and null is
-        /// returned without logging.
+        /// Database-only lookup with no cache write. Any exception is logged and null is returned.
         /// </summary>
         public StudentResultModel GetResult_Single(string RollNo, DateTime dob)
         {
@@ -177,8 +175,9 @@ namespace LMSWcfServices.Util
 
                 return jsonDataList.Count >= 1 ? jsonDataList[0] : null;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ExLog.SaveExLog(className + "_GetResult_Single", ex, "");
                 return null;
             }
 
@@ -244,6 +243,7 @@ namespace LMSWcfServices.Util
                 fields = keyTokens.Select(p => p.Trim()).ToList(); // remove all the leading and trailing spaces , in csv value
 
                 codeValues = string.Empty;
+                keys.Clear();
                 foreach (DataRow r in dt.Rows)
                 {
                     try
@@ -295,10 +295,10 @@ namespace LMSWcfServices.Util
                     catch (Exception ex)
                     {
                         ExLog.SaveExLog(className + "_PerformanceDataRedis_Sync_All_New", ex, "");
+                        codeValues = string.Empty; //clear Key precapsulae
                     }
                 }
-                // Runs even when no row was saved, passing along whatever the keys table already
-                // holds.
+                // Runs even when no row was saved.
                 _dr.AddRedisKeys(keys);
 
                 // The flag holds only the outcome of the last roll number saved, so "Sync
@@ -411,6 +411,7 @@ namespace LMSWcfServices.Util
                 var keyTokens = keyVal.Split(',');
                 fields = keyTokens.Select(p => p.Trim()).ToList(); // remove all the leading and trailing spaces , in csv value
                 codeValues = string.Empty;
+                keys.Clear();
                 foreach (DataRow r in dt.Rows)
                 {
                     try
@@ -441,8 +442,10 @@ namespace LMSWcfServices.Util
                             codeValues = string.Empty; //clear Key precapsulae 
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        ExLog.SaveExLog(className + "_PerformanceDataRedis_Sync_Single_New", ex, "");
+                        codeValues = string.Empty; //clear Key precapsulae
                     }
                 }
                 _dr.AddRedisKeys(keys);
@@ -482,6 +485,7 @@ namespace LMSWcfServices.Util
                 var keyTokens = keyVal.Split(',');
                 fields = keyTokens.Select(p => p.Trim()).ToList(); // remove all the leading and trailing spaces , in csv value
                 codeValues = string.Empty;
+                keys.Clear();
                 foreach (DataRow r in dt.Rows)
                 {
                     try
@@ -529,6 +533,7 @@ namespace LMSWcfServices.Util
                     catch (Exception ex)
                     {
                         ExLog.SaveExLog(className + "_ScoreDataRedis_Sync_All_New", ex, "");
+                        codeValues = string.Empty; //clear Key precapsulae
                     }
                 }
                 _dr.AddRedisKeys(keys);
@@ -628,6 +633,7 @@ namespace LMSWcfServices.Util
                 var keyTokens = keyVal.Split(',');
                 fields = keyTokens.Select(p => p.Trim()).ToList(); // remove all the leading and trailing spaces , in csv value
                 codeValues = string.Empty;
+                keys.Clear();
                 foreach (DataRow r in dt.Rows)
                 {
                     try
@@ -671,6 +677,7 @@ namespace LMSWcfServices.Util
                     catch (Exception ex)
                     {
                         ExLog.SaveExLog(className + "ScoreDataRedis_Sync_Single_New", ex, "");
+                        codeValues = string.Empty; //clear Key precapsulae
                     }
                 }
                 _dr.AddRedisKeys(keys);
@@ -709,6 +716,7 @@ namespace LMSWcfServices.Util
                 fields = keyTokens.Select(p => p.Trim()).ToList(); // remove all the leading and trailing spaces , in csv value
 
                 codeValues = string.Empty;
+                keys.Clear();
                 foreach (DataRow r in dt.Rows)
                 {
                     try
@@ -743,6 +751,7 @@ namespace LMSWcfServices.Util
                     catch (Exception ex)
                     {
                         ExLog.SaveExLog(className + "_DifficultyAnalysis_Sync_All_New", ex, "");
+                        codeValues = string.Empty; //clear Key precapsulae
                     }
                 }
                 _dr.AddRedisKeys(keys);
@@ -841,6 +850,7 @@ namespace LMSWcfServices.Util
                 fields = keyTokens.Select(p => p.Trim()).ToList(); // remove all the leading and trailing spaces , in csv value
 
                 codeValues = string.Empty;
+                keys.Clear();
                 foreach (DataRow r in dt.Rows)
                 {
                     try
@@ -873,6 +883,7 @@ namespace LMSWcfServices.Util
                     catch (Exception ex)
                     {
                         ExLog.SaveExLog(className + "_DifficultyAnalysis_Sync_Single_New", ex, "");
+                        codeValues = string.Empty; //clear Key precapsulae
                     }
                 }
                 _dr.AddRedisKeys(keys);

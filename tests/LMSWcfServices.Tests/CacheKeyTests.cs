@@ -43,6 +43,23 @@ namespace LMSWcfServices.Tests
         }
 
         [Fact]
+        public void ALaterSync_RecordsItsOwnKeysAlone()
+        {
+            string first = NewId("T"), second = NewId("T");
+            AddAllPrefixes(first, NewId("R"));
+            AddAllPrefixes(second, NewId("R"));
+            LMSServices service = Service(false);
+            foreach (string[] sync in Syncs)
+                service.SyncDataAll(AccessToken, sync[0], sync[1], sync[2], first, sync[3], "");
+            Sql("DELETE FROM Elvanex.tbl_ElvanexResultRedisKeys WHERE TestRecId = @p0", first);
+            foreach (string[] sync in Syncs)
+                service.SyncDataAll(AccessToken, sync[0], sync[1], sync[2], second, sync[3], "");
+
+            Assert.Equal("0", service.GetTransferCount(AccessToken, first, ""));
+            Assert.Equal("4", service.GetTransferCount(AccessToken, second, ""));
+        }
+
+        [Fact]
         public void FlushData_DeletesTheTestsRowsAndCachedKeys()
         {
             string testRecId = NewId("T"), rollNo = NewId("R");

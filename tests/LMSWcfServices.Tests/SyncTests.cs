@@ -1,3 +1,4 @@
+using System.Data;
 using Xunit;
 using static LMSWcfServices.Tests.TestData;
 
@@ -32,6 +33,29 @@ namespace LMSWcfServices.Tests
         public void SyncDataAll_OfATestWithNoRows_IsUnsuccessful()
         {
             Assert.Equal("Sync Unsuccessful", Service(false).SyncDataAll(AccessToken, "Score", "RollNo", "Elvanex.usp_GetScoreCard", NewId("T"), "P", ""));
+        }
+
+        [Fact]
+        public void ARollNumberThatFailsToCache_LeavesTheNextOnesKeyAsItIs()
+        {
+            string failing = NewId("R"), next = NewId("R");
+            var data = new DataSet();
+            DataTable rollNos = data.Tables.Add();
+            rollNos.Columns.Add("RollNo");
+            rollNos.Rows.Add(failing);
+            rollNos.Rows.Add(next);
+            DataTable scoreCards = data.Tables.Add();
+            scoreCards.Columns.Add("qAttempt");
+            scoreCards.Columns.Add("RollNo");
+            scoreCards.Columns.Add("ScoreString");
+            // Longer than the JSON serializer takes: this roll number fails after its key was built.
+            scoreCards.Rows.Add("5", failing, new string('x', 3000000));
+            scoreCards.Rows.Add("5", next, "Maths 20/25");
+            LMSServices service = Service(false);
+
+            Assert.Equal("Sync Successful", service._syncData.ScoreDataRedis_Sync_All_New(data, "Score", "RollNo", NewId("T")));
+            Assert.Equal("No Data", service.GetScorData(failing));
+            Assert.Contains("Maths 20/25", service.GetScorData(next));
         }
 
         [Fact]
